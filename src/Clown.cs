@@ -23,7 +23,7 @@ namespace KillerKlowns
             // Repeats until ClownMod.Usable accepts the ped, so a failed spawn is retried instead
             // of left null; this never gives up if spawning keeps failing.
             while (!ClownMod.Usable(Ped))
-                Ped = World.CreatePed(PedHash.Clown01SMM, position, 0);
+                Ped = World.CreatePed(PedHash.Clown01SMY, position, 0);
 
             Function.Call((Hash)0xC8A9481A01E63C28, Ped, false);
             Function.Call((Hash)0xC44AA05345C80C26, Ped, false);

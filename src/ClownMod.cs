@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using GTA;
-using GTA.UI;
 using GTA.Native;
 using GTA.Math;
 using System.Windows.Forms;
@@ -48,8 +47,7 @@ namespace KillerKlowns
         {
             activateKey = Settings.GetValue("Keys", "Activation_Key", activateKey);
             volumeUp = Settings.GetValue("Keys", "Volume_Up", volumeUp);
-            // Reads the key spelled "Volume_Dowm" but writes "Volume_Down" below.
-            volumeDown = Settings.GetValue("Keys", "Volume_Dowm", volumeDown);
+            volumeDown = Settings.GetValue("Keys", "Volume_Down", volumeDown);
             clownIntensity = Settings.GetValue("Density", "Clowns", clownIntensity);
             RandomLocation = Settings.GetValue("Location", "Random_Start", RandomLocation);
             ShowBlips = Settings.GetValue("Debug", "Blips", ShowBlips);

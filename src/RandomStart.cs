@@ -7,8 +7,6 @@ namespace KillerKlowns
 {
     public static partial class RandomStart
     {
-        private static List<float> list;
-        private static List<Vector3> list2;
         public static Vector3 Get(ref float Heading)
         {
             Vector3 result;
