@@ -84,7 +84,7 @@ namespace KillerKlownsExample
                     return true;
                 case "kill":
                     Model model = (PedHash)Enum.Parse(typeof(PedHash), words[1]);
-                    foreach (Ped ped in World.GetAllPeds().Where(p => p.Model == model && p.IsAlive))
+                    foreach (Ped ped in World.GetAllPeds().Where(p => p.Model == model && p.IsAlive && p != Game.Player.Character))
                         ped.Kill();
                     return true;
             }
