@@ -20,10 +20,10 @@ namespace KillerKlowns
 
         public Clown(Vector3 position, RelationshipGroup group)
         {
-            // Repeats until ClownMod.Usable accepts the ped, so a failed spawn is retried instead
-            // of left null; this never gives up if spawning keeps failing.
-            while (!ClownMod.Usable(Ped))
-                Ped = World.CreatePed(PedHash.Clown01SMY, position, 0);
+            // A failed spawn leaves the ped unusable, so Update drops the clown on its next pass.
+            Ped = World.CreatePed(PedHash.Clown01SMY, position, 0);
+            if (!ClownMod.Usable(Ped))
+                return;
 
             Function.Call((Hash)0xC8A9481A01E63C28, Ped, false);
             Function.Call((Hash)0xC44AA05345C80C26, Ped, false);
@@ -103,6 +103,9 @@ namespace KillerKlowns
                 else if (ClownMod.r.Next(600) == 0)
                 {
                     Ped.Task.ClearAll();
+                    // Clearing the tasks ends the fight, so the target is dropped to be fought
+                    // again once the dance is over.
+                    Target = null;
                     DoDance();
                 }
                 else

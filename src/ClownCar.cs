@@ -75,7 +75,8 @@ namespace KillerKlowns
             sequence.Close();
             Peds[0].Task.PerformSequence(sequence);
             sequence.Dispose();
-            // Stays true until the driver's sequence reports -1, meaning it has finished.
+            // Stays true until the driver's sequence reports -1, meaning it has finished, or the
+            // driver is gone.
             IsDriving = true;
         }
 
@@ -117,9 +118,8 @@ namespace KillerKlowns
             {
                 if (IsDriving)
                 {
-                    // A null driver never clears IsDriving, so the others stay seated until the
-                    // van is culled.
-                    if (Peds[0] != null && Peds[0].TaskSequenceProgress == -1)
+                    // A dead or missing driver ends the drive too, so the others get out and fight.
+                    if (!ClownMod.Usable(Peds[0]) || Peds[0].TaskSequenceProgress == -1)
                         IsDriving = false;
                 }
                 if (!IsDriving)

@@ -90,7 +90,7 @@ namespace KillerKlowns
             if(useAudio)
             {
                 DirectoryInfo d = new DirectoryInfo(@".\scripts\KillerKlownsAudio");
-                FileInfo[] files = d.GetFiles("*.mp3"); //Getting mp3 files
+                FileInfo[] files = d.Exists ? d.GetFiles("*.mp3") : new FileInfo[0]; //Getting mp3 files
                 foreach (FileInfo file in files)
                 {
                     audioFiles.Add(file.FullName);
@@ -146,6 +146,9 @@ namespace KillerKlowns
             audioIndex++;
             if (audioIndex == audioFiles.Count)
                 audioIndex = 0;
+            // The last track's channel and reader are done with, so their files are let go.
+            waveChannel?.Dispose();
+            mp3Reader?.Dispose();
             mp3Reader = new Mp3FileReader(audioFiles[audioIndex]);
             waveChannel = new WaveChannel32(mp3Reader);
             waveChannel.Volume = volume;
@@ -475,8 +478,10 @@ namespace KillerKlowns
 
             Vector3 dest = MyAround(player, 75, 150);
 
-            while (!Usable(CopVan))
-                CopVan = World.CreateVehicle(VehicleHash.Riot, dest);
+            // A failed spawn is tried again on the next update, not in a loop that holds the tick.
+            CopVan = World.CreateVehicle(VehicleHash.Riot, dest);
+            if (!Usable(CopVan))
+                return;
             CopVan.PlaceOnNextStreet();
             CopVan.IsSirenActive = true;
 
@@ -494,9 +499,9 @@ namespace KillerKlowns
             // One SWAT ped per passenger seat; the first is driver and group leader.
             for (int i = 0; i < CopVan.PassengerCapacity; i++)
             {
-                Ped ped = null;
-                while (!Usable(ped))
-                    ped = CopVan.CreatePedOnSeat(i == 0 ? VehicleSeat.Driver : VehicleSeat.Any, PedHash.Swat01SMY);
+                Ped ped = CopVan.CreatePedOnSeat(i == 0 ? VehicleSeat.Driver : VehicleSeat.Any, PedHash.Swat01SMY);
+                if (!Usable(ped))
+                    break;
                 Function.Call(unchecked((Hash)(-3987576718521648088L)), ped, false);
                 Function.Call(unchecked((Hash)(-4302450214485519674L)), ped, false);
                 Function.Call(Hash.SET_PED_AS_COP, ped, true);
@@ -505,7 +510,7 @@ namespace KillerKlowns
                 SWAT.Add(ped, i == 0 ? true : false);
             }
 
-            CopVan.GetPedOnSeat(VehicleSeat.Driver).Task.DriveTo(CopVan, player, 20, 50, GTA.DrivingStyle.Normal);
+            CopVan.GetPedOnSeat(VehicleSeat.Driver)?.Task.DriveTo(CopVan, player, 20, 50, GTA.DrivingStyle.Normal);
         }
 
         /// <summary>

@@ -15,11 +15,12 @@ namespace KillerKlowns {
             // Next(0, 2) returns 0 or 1, so the male and female models each appear about half the
             // time.
             if (ClownMod.r.Next(0, 2) > 0)
-                while (!ClownMod.Usable(Ped))
-                    Ped = World.CreatePed(PedHash.Hippy01AMY, position, 0);
+                Ped = World.CreatePed(PedHash.Hippy01AMY, position, 0);
             else
-                while (!ClownMod.Usable(Ped))
-                    Ped = World.CreatePed(PedHash.Hippie01AFY, position, 0);
+                Ped = World.CreatePed(PedHash.Hippie01AFY, position, 0);
+            // A failed spawn leaves the ped unusable, so Update drops the hippie on its next pass.
+            if (!ClownMod.Usable(Ped))
+                return;
 
             Function.Call((Hash)0xC8A9481A01E63C28, Ped, false);
             Function.Call((Hash)0xC44AA05345C80C26, Ped, false);

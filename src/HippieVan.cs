@@ -94,13 +94,15 @@ namespace KillerKlowns
                 }
             }
 
-            // With both crew gone, the van is released rather than deleted and its blip removed.
+            // With both crew gone, the van is released rather than deleted; its blip and group are
+            // removed.
             if (num == 2)
             {
                 if (Blip != null) Blip.Delete();
                 Blip = null;
                 if (ClownMod.Usable(Vehicle)) Vehicle.MarkAsNoLongerNeeded();
                 Vehicle = null;
+                Group.Delete();
                 return false;
             }
 
@@ -111,9 +113,9 @@ namespace KillerKlowns
             {
                 if (IsDriving)
                 {
-                    // The drive ends when the driver's sequence stops. If the driver is gone, this
-                    // never clears, so the passenger stays in the van.
-                    if (Peds[0] != null && Peds[0].TaskSequenceProgress == -1) IsDriving = false;
+                    // The drive ends when the driver's sequence stops or the driver is gone, so the
+                    // passenger gets out and fights.
+                    if (!ClownMod.Usable(Peds[0]) || Peds[0].TaskSequenceProgress == -1) IsDriving = false;
                 }
                 if (!IsDriving)
                 {

@@ -68,6 +68,36 @@ namespace KillerKlowns.Tests
         }
 
         [Fact]
+        public void AClownFightsItsTargetAgainAfterADance()
+        {
+            Host.Load();
+            Clown clown = Ready(new Clown(Vector3.Zero, ClownMod.ClownGroup), 0);
+            Hippie hippie = Ready(new Hippie(Vector3.Zero, ClownMod.HippyGroup), 10);
+            Hippie.All.Add(hippie);
+            clown.Update(Vector3.Zero);
+            Assert.True(clown.Ped.IsInCombat);
+
+            ClownMod.r = new FirstPick();
+            clown.Update(Vector3.Zero);
+            Assert.False(clown.Ped.IsInCombat);
+
+            ClownMod.r = new LastPick();
+            Game.GameTime += 2 * Tasks.Duration;
+            clown.Update(Vector3.Zero);
+            clown.Update(Vector3.Zero);
+            Assert.Same(hippie, clown.Target);
+            Assert.True(clown.Ped.IsInCombat);
+        }
+
+        /// <summary>
+        /// Picks the first value of every range, so a clown dances.
+        /// </summary>
+        class FirstPick : System.Random
+        {
+            public override int Next(int maxValue) { return 0; }
+        }
+
+        [Fact]
         public void AHippieFightsTheNearestCivvieOrClownAndACivvieWinsATie()
         {
             Host.Load();

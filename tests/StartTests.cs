@@ -1,3 +1,4 @@
+using System.IO;
 using GTA;
 using GTA.Math;
 using Xunit;
@@ -15,6 +16,18 @@ namespace KillerKlowns.Tests
             Host.Ticks(mod, 1);
 
             Assert.Equal(new Vector3(300, -40, 2.5f), Game.Player.Character.CurrentVehicle.Position);
+        }
+
+        [Fact]
+        public void WithoutAnAudioFolderTheModLoadsAndTheWarStarts()
+        {
+            Host.Load();
+            Directory.Delete(Path.Combine("scripts", "KillerKlownsAudio"));
+            ClownMod mod = new ClownMod();
+            mod.RaiseKeyUp(System.Windows.Forms.Keys.F6);
+            Host.Ticks(mod, 1);
+
+            Assert.Equal((Model)PedHash.Clown01SMY, Game.Player.Character.Model);
         }
 
         [Fact]
