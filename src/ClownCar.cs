@@ -22,10 +22,13 @@ namespace KillerKlowns
 
         public ClownCar(Vector3 position, RelationshipGroup group)
         {
-            // Retries until the game hands back a live vehicle, so a failed spawn never leaves
-            // Vehicle null.
-            while (!ClownMod.Usable(Vehicle))
-                Vehicle = World.CreateVehicle(unchecked((VehicleHash)(-831834716)), position, 0);
+            // A failed spawn is not retried in a loop that holds the tick: the car is left with no
+            // crew, so Update drops it on its next pass.
+            Peds = new Ped[4];
+            Group = new PedGroup();
+            Vehicle = World.CreateVehicle(unchecked((VehicleHash)(-831834716)), position, 0);
+            if (!ClownMod.Usable(Vehicle))
+                return;
             Vehicle.PlaceOnNextStreet();
             // Two independent picks from the five Colours, so body and trim may match or differ.
             Function.Call(Hash.SET_VEHICLE_COLOURS, Vehicle, ClownMod.Colours[ClownMod.r.Next(5)], ClownMod.Colours[ClownMod.r.Next(5)]);
@@ -34,16 +37,16 @@ namespace KillerKlowns
 
             // Seat order matters: slot 0 is the driver, who runs the drive sequence and leads the
             // group.
-            Peds = new Ped[4];
-            while (!ClownMod.Usable(Peds[0])) Peds[0] = Vehicle.CreatePedOnSeat(VehicleSeat.Driver, PedHash.Clown01SMY);
-            while (!ClownMod.Usable(Peds[1])) Peds[1] = Vehicle.CreatePedOnSeat(VehicleSeat.RightFront, PedHash.Clown01SMY);
-            while (!ClownMod.Usable(Peds[2])) Peds[2] = Vehicle.CreatePedOnSeat(VehicleSeat.LeftRear, PedHash.Clown01SMY);
-            while (!ClownMod.Usable(Peds[3])) Peds[3] = Vehicle.CreatePedOnSeat(VehicleSeat.RightRear, PedHash.Clown01SMY);
-
-            Group = new PedGroup();
+            Peds[0] = Vehicle.CreatePedOnSeat(VehicleSeat.Driver, PedHash.Clown01SMY);
+            Peds[1] = Vehicle.CreatePedOnSeat(VehicleSeat.RightFront, PedHash.Clown01SMY);
+            Peds[2] = Vehicle.CreatePedOnSeat(VehicleSeat.LeftRear, PedHash.Clown01SMY);
+            Peds[3] = Vehicle.CreatePedOnSeat(VehicleSeat.RightRear, PedHash.Clown01SMY);
 
             for (int i = 0; i < 4; i++)
             {
+                // A clown that failed to spawn leaves its seat empty; Update counts it as dead.
+                if (!ClownMod.Usable(Peds[i]))
+                    continue;
                 Function.Call(unchecked((Hash)(-3987576718521648088L)), Peds[i], false);
                 Function.Call(unchecked((Hash)(-4302450214485519674L)), Peds[i], false);
 
@@ -73,7 +76,7 @@ namespace KillerKlowns
             TaskSequence sequence = new TaskSequence();
             sequence.AddTask.DriveTo(Vehicle, dest, 20.0f, 30.0f, DrivingStyle.Rushed);
             sequence.Close();
-            Peds[0].Task.PerformSequence(sequence);
+            Peds[0]?.Task.PerformSequence(sequence);
             sequence.Dispose();
             // Stays true until the driver's sequence reports -1, meaning it has finished, or the
             // driver is gone.

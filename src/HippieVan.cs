@@ -22,8 +22,13 @@ namespace KillerKlowns
 
         public HippieVan(Vector3 position, RelationshipGroup group)
         {
-            while (!ClownMod.Usable(Vehicle))
-                Vehicle = World.CreateVehicle(VehicleHash.Surfer, position, 0);
+            // A failed spawn is not retried in a loop that holds the tick: the van is left with no
+            // crew, so Update drops it on its next pass.
+            Peds = new Ped[2];
+            Group = new PedGroup();
+            Vehicle = World.CreateVehicle(VehicleHash.Surfer, position, 0);
+            if (!ClownMod.Usable(Vehicle))
+                return;
             // Moves the van onto a road so the drive task can start from a street position.
             Vehicle.PlaceOnNextStreet();
 
@@ -34,15 +39,14 @@ namespace KillerKlowns
 
             // Index 0 is always the driver, the only one given the drive task; index 1 is the
             // passenger.
-            Peds = new Ped[2];
-            while (!ClownMod.Usable(Peds[0]))
-                Peds[0] = Vehicle.CreatePedOnSeat(VehicleSeat.Driver, PedHash.Hippy01AMY);
-            while (!ClownMod.Usable(Peds[1]))
-                Peds[1] = Vehicle.CreatePedOnSeat(VehicleSeat.Passenger, PedHash.Hippie01AFY);
+            Peds[0] = Vehicle.CreatePedOnSeat(VehicleSeat.Driver, PedHash.Hippy01AMY);
+            Peds[1] = Vehicle.CreatePedOnSeat(VehicleSeat.Passenger, PedHash.Hippie01AFY);
 
-            Group = new PedGroup();
             for (int i = 0; i < 2; i++)
             {
+                // A hippie that failed to spawn leaves its seat empty; Update counts it as dead.
+                if (!ClownMod.Usable(Peds[i]))
+                    continue;
                 Function.Call((Hash)0xC8A9481A01E63C28, Peds[i], false);
                 Function.Call((Hash)0xC44AA05345C80C26, Peds[i], false);
                 Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Peds[i], (int)CombatAttributes.AlwaysFight, true);
@@ -71,7 +75,7 @@ namespace KillerKlowns
             TaskSequence sequence = new TaskSequence();
             sequence.AddTask.DriveTo(Vehicle, posTo, 20, 30, DrivingStyle.Rushed);
             sequence.Close();
-            Peds[0].Task.PerformSequence(sequence);
+            Peds[0]?.Task.PerformSequence(sequence);
             sequence.Dispose();
 
             IsDriving = true;
