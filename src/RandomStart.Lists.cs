@@ -11,12 +11,13 @@ namespace KillerKlowns
     {
         
         /// <summary>
-        /// Shared across the partial class; starts empty, so readers must handle zero entries.
+        /// Headings of the start spots; starts empty, so readers must handle zero entries.
         /// </summary>
         static List<float> list = new List<float>();
 
         /// <summary>
-        /// Separate list of world positions; nothing here pairs entries with the float list.
+        /// World positions of the start spots; each belongs with the heading at the same index in
+        /// list.
         /// </summary>
         static List<Vector3> list2 = new List<Vector3>();
     }
