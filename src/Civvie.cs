@@ -1,7 +1,6 @@
 using GTA;
 using GTA.Math;
 using GTA.Native;
-using NAudio.Wave;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using GTA;
 using GTA.Math;
 using GTA.Native;
-using NAudio;
-using NAudio.Midi;
 namespace KillerKlowns
 {
     public static partial class RandomStart
