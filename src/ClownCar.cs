@@ -26,7 +26,7 @@ namespace KillerKlowns
             // crew, so Update drops it on its next pass.
             Peds = new Ped[4];
             Group = new PedGroup();
-            Vehicle = World.CreateVehicle(unchecked((VehicleHash)(-831834716)), position, 0);
+            Vehicle = World.CreateVehicle((VehicleHash)3463132580, position, 0);
             if (!ClownMod.Usable(Vehicle))
                 return;
             Vehicle.PlaceOnNextStreet();
@@ -47,8 +47,8 @@ namespace KillerKlowns
                 // A clown that failed to spawn leaves its seat empty; Update counts it as dead.
                 if (!ClownMod.Usable(Peds[i]))
                     continue;
-                Function.Call(unchecked((Hash)(-3987576718521648088L)), Peds[i], false);
-                Function.Call(unchecked((Hash)(-4302450214485519674L)), Peds[i], false);
+                Function.Call((Hash)0xC8A9481A01E63C28, Peds[i], false);
+                Function.Call((Hash)0xC44AA05345C992C6, Peds[i], false);
 
                 Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Peds[i], 46, true);
 

@@ -182,7 +182,7 @@ namespace KillerKlowns
                     PlayerDead();
 
                 float heading = 0;
-                Function.Call(unchecked((Hash)(-8567153562878803281L)), 1000);
+                Function.Call((Hash)0x891B5B39AC6302AF, 1000);
 
                 // Delays the first spawn pass by half a second after the reset.
                 nextUpdate = time + 500;
@@ -201,7 +201,7 @@ namespace KillerKlowns
 
                 Vector3 dest = World.GetNextPositionOnStreet(destination);
                 dest.Z += 0.5f;
-                Vehicle start = World.CreateVehicle(unchecked((VehicleHash)(-831834716)), dest, 0);
+                Vehicle start = World.CreateVehicle((VehicleHash)3463132580, dest, 0);
                 start.PlaceOnNextStreet();
                 Function.Call(Hash.SET_VEHICLE_COLOURS, start, Colours[r.Next(5)], Colours[r.Next(5)]);
 
@@ -212,8 +212,8 @@ namespace KillerKlowns
 
                 Game.Player.ChangeModel(PedHash.Clown01SMY);
 
-                Function.Call(unchecked((Hash)(-3987576718521648088L)), Game.Player.Character, false);
-                Function.Call(unchecked((Hash)(-4302450214485519674L)), Game.Player.Character, false);
+                Function.Call((Hash)0xC8A9481A01E63C28, Game.Player.Character, false);
+                Function.Call((Hash)0xC44AA05345C992C6, Game.Player.Character, false);
 
                 Game.Player.Character.Weapons.RemoveAll();
                 Game.Player.Character.Weapons.Give(WeaponHash.Firework, 9999, false, true);
@@ -221,7 +221,7 @@ namespace KillerKlowns
 
                 Game.Player.Character.SetIntoVehicle(start, VehicleSeat.Driver);
 
-                Function.Call(unchecked((Hash)(-3104983138485256141L)), 1000);
+                Function.Call((Hash)0xD4E8E24955024033, 1000);
                 Function.Call(Hash.STOP_CAM_SHAKING, World.RenderingCamera, true);
 
                 // Stopping playback lets the tick start a fresh track.
@@ -502,8 +502,8 @@ namespace KillerKlowns
                 Ped ped = CopVan.CreatePedOnSeat(i == 0 ? VehicleSeat.Driver : VehicleSeat.Any, PedHash.Swat01SMY);
                 if (!Usable(ped))
                     break;
-                Function.Call(unchecked((Hash)(-3987576718521648088L)), ped, false);
-                Function.Call(unchecked((Hash)(-4302450214485519674L)), ped, false);
+                Function.Call((Hash)0xC8A9481A01E63C28, ped, false);
+                Function.Call((Hash)0xC44AA05345C992C6, ped, false);
                 Function.Call(Hash.SET_PED_AS_COP, ped, true);
                 ped.Weapons.Give(WeaponHash.SpecialCarbine, 9999, true, true);
                 Cops.Add(ped);
