@@ -34,7 +34,7 @@ namespace KillerKlowns
 
             Function.Call(Hash.SET_PED_FLEE_ATTRIBUTES, Ped, 0, false);
 
-            Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Ped, 46, true);
+            Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Ped, CombatAttributes.AlwaysFight, true);
 
             Ped.Weapons.Give(WeaponHash.Revolver, 9999, true, true);
 

@@ -27,7 +27,7 @@ namespace KillerKlowns
 
             Function.Call((Hash)0xC8A9481A01E63C28, Ped, false);
             Function.Call((Hash)0xC44AA05345C80C26, Ped, false);
-            Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Ped, (int)CombatAttributes.AlwaysFight, true);
+            Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Ped, CombatAttributes.AlwaysFight, true);
 
             Ped.Weapons.Give(WeaponHash.UpNAtomizer, 9999, true, true);
             Ped.RelationshipGroup = group;
@@ -50,7 +50,7 @@ namespace KillerKlowns
             // Aims at a point 50 to 74 units from the player along the line toward the spawn,
             // snapped to a sidewalk. For example, spawning 200 units north gives a target about 60
             // units north of the player.
-            Vector3 posTo = World.GetNextPositionOnSidewalk(playerPos + (position - playerPos).Normalized * (float)ClownMod.r.Next(50, 75));
+            Vector3 posTo = World.GetNextPositionOnSidewalk(playerPos + (position - playerPos).Normalized * ClownMod.r.Next(50, 75));
 
             int num = ClownMod.r.Next(7);
             dict = "rcm_barry2";

@@ -50,13 +50,13 @@ namespace KillerKlowns
                 Function.Call((Hash)0xC8A9481A01E63C28, Peds[i], false);
                 Function.Call((Hash)0xC44AA05345C992C6, Peds[i], false);
 
-                Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Peds[i], 46, true);
+                Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Peds[i], CombatAttributes.AlwaysFight, true);
 
                 Peds[i].Weapons.Give(WeaponHash.Firework, 9999, true, true);
                 Peds[i].RelationshipGroup = group;
 
                 // Only the driver is added as leader; the rest join as members.
-                Group.Add(Peds[i], i == 0 ? true : false);
+                Group.Add(Peds[i], i == 0);
             }
 
             if (ClownMod.ShowBlips)

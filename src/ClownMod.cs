@@ -485,7 +485,7 @@ namespace KillerKlowns
             CopVan.PlaceOnNextStreet();
             CopVan.IsSirenActive = true;
 
-            SWAT = new PedGroup(); ;
+            SWAT = new PedGroup();
 
             if (ShowBlips)
             {
@@ -507,7 +507,7 @@ namespace KillerKlowns
                 Function.Call(Hash.SET_PED_AS_COP, ped, true);
                 ped.Weapons.Give(WeaponHash.SpecialCarbine, 9999, true, true);
                 Cops.Add(ped);
-                SWAT.Add(ped, i == 0 ? true : false);
+                SWAT.Add(ped, i == 0);
             }
 
             CopVan.GetPedOnSeat(VehicleSeat.Driver)?.Task.DriveTo(CopVan, player, 20, 50, GTA.DrivingStyle.Normal);

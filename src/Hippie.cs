@@ -24,7 +24,7 @@ namespace KillerKlowns {
 
             Function.Call((Hash)0xC8A9481A01E63C28, Ped, false);
             Function.Call((Hash)0xC44AA05345C80C26, Ped, false);
-            Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Ped, (int)CombatAttributes.AlwaysFight, true);
+            Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Ped, CombatAttributes.AlwaysFight, true);
 
             Ped.Weapons.Give(WeaponHash.MachinePistol, 9999, true, true);
             Ped.RelationshipGroup = group;
@@ -43,7 +43,7 @@ namespace KillerKlowns {
             Vector3 playerPos = Game.Player.Character.Position;
             // The target is 50 to 74 units from the player along the direction of the spawn point,
             // on a sidewalk.
-            Vector3 posTo = World.GetNextPositionOnSidewalk(playerPos + (position - playerPos).Normalized * (float)ClownMod.r.Next(50, 75));
+            Vector3 posTo = World.GetNextPositionOnSidewalk(playerPos + (position - playerPos).Normalized * ClownMod.r.Next(50, 75));
 
             TaskSequence sequence = new TaskSequence();
             sequence.AddTask.ClearAll();

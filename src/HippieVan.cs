@@ -34,7 +34,7 @@ namespace KillerKlowns
 
             // Both colours are drawn from the first five ClownMod.Colours entries, independently,
             // so they may match.
-            Function.Call(Hash.SET_VEHICLE_COLOURS, Vehicle, (int)ClownMod.Colours[ClownMod.r.Next(5)], (int)ClownMod.Colours[ClownMod.r.Next(5)]);
+            Function.Call(Hash.SET_VEHICLE_COLOURS, Vehicle, ClownMod.Colours[ClownMod.r.Next(5)], ClownMod.Colours[ClownMod.r.Next(5)]);
             Vehicle.IsWanted = true;
 
             // Index 0 is always the driver, the only one given the drive task; index 1 is the
@@ -49,13 +49,13 @@ namespace KillerKlowns
                     continue;
                 Function.Call((Hash)0xC8A9481A01E63C28, Peds[i], false);
                 Function.Call((Hash)0xC44AA05345C80C26, Peds[i], false);
-                Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Peds[i], (int)CombatAttributes.AlwaysFight, true);
+                Function.Call(Hash.SET_PED_COMBAT_ATTRIBUTES, Peds[i], CombatAttributes.AlwaysFight, true);
 
                 Peds[i].Weapons.Give(WeaponHash.AssaultShotgun, 9999, true, true);
                 Peds[i].RelationshipGroup = group;
 
                 // The driver joins as group leader, because the flag is true only when i is 0.
-                Group.Add(Peds[i], (i != 0 ? 0 : 1) != 0);
+                Group.Add(Peds[i], i == 0);
             }
 
             if (ClownMod.ShowBlips)
@@ -70,7 +70,7 @@ namespace KillerKlowns
             Vector3 playerPos = Game.Player.Character.Position;
             // The van stops closer in than foot fighters: 25 to 49 units from the player, on a
             // street.
-            Vector3 posTo = World.GetNextPositionOnStreet(playerPos + (position - playerPos).Normalized * (float)ClownMod.r.Next(25, 50));
+            Vector3 posTo = World.GetNextPositionOnStreet(playerPos + (position - playerPos).Normalized * ClownMod.r.Next(25, 50));
 
             TaskSequence sequence = new TaskSequence();
             sequence.AddTask.DriveTo(Vehicle, posTo, 20, 30, DrivingStyle.Rushed);
