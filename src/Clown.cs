@@ -52,10 +52,10 @@ namespace KillerKlowns
             // units north of the player.
             Vector3 posTo = World.GetNextPositionOnSidewalk(playerPos + (position - playerPos).Normalized * ClownMod.r.Next(50, 75));
 
-            int num = ClownMod.r.Next(7);
+            int idle = ClownMod.r.Next(7);
             dict = "rcm_barry2";
             // Next(7) yields 0 to 6, so the animation is one of clown_idle_0 through clown_idle_6.
-            anim = ("clown_idle_" + num).Trim();
+            anim = ("clown_idle_" + idle).Trim();
 
             TaskSequence sequence = new TaskSequence();
             sequence.AddTask.ClearAll();
@@ -192,9 +192,9 @@ namespace KillerKlowns
         {
             Function.Call(Hash.SET_BLOCKING_OF_NON_TEMPORARY_EVENTS, Ped, true);
 
-            int num = ClownMod.r.Next(7);
+            int idle = ClownMod.r.Next(7);
             dict = "rcm_barry2";
-            anim = ("clown_idle_" + num).Trim();
+            anim = ("clown_idle_" + idle).Trim();
 
             TaskSequence sequence = new TaskSequence();
             sequence.AddTask.ClearAll();

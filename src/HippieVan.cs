@@ -85,22 +85,22 @@ namespace KillerKlowns
         {
             // Counts missing or dead crew. Dead peds are released and nulled so later loops skip
             // them.
-            int num = 0;
+            int nDeadHippies = 0;
             for (int i = 0; i < 2; i++)
             {
-                if (!ClownMod.Usable(Peds[i])) num++;
+                if (!ClownMod.Usable(Peds[i])) nDeadHippies++;
 
                 else if (Peds[i].IsDead)
                 {
                     Peds[i].MarkAsNoLongerNeeded();
                     Peds[i] = null;
-                    num++;
+                    nDeadHippies++;
                 }
             }
 
             // With both crew gone, the van is released rather than deleted; its blip and group are
             // removed.
-            if (num == 2)
+            if (nDeadHippies == 2)
             {
                 if (Blip != null) Blip.Delete();
                 Blip = null;
