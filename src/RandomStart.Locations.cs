@@ -938,8 +938,8 @@ namespace KillerKlowns
             list.Add(246.1611f);
             list2.Add(new Vector3(-1239.579f, 110.9363f, 56.97162f));
             list.Add(331.1595f);
-            // From here to line 1011 every spot uses the same heading, 122.5306, whatever its
-            // location. Changing one of these headings affects only its own pair.
+            // The next 54 spots all use the same heading, 122.5306, whatever their location.
+            // Changing one of these headings affects only its own pair.
             list2.Add(new Vector3(2720.672f, 5199.552f, 46.27291f));
             list.Add(122.5306f);
             list2.Add(new Vector3(2963.182f, 5326.022f, 100.778f));
@@ -1862,8 +1862,7 @@ namespace KillerKlowns
             list.Add(251.9171f);
             list2.Add(new Vector3(1982.751f, 3053.365f, 47.21507f));
             list.Add(237.2689f);
-            // From here to line 1891 every spot uses the heading 251.9171, as the spot just before
-            // this run does.
+            // The next 34 spots all use the heading 251.9171.
             list2.Add(new Vector3(1736.674f, -1609.645f, 112.4697f));
             list.Add(251.9171f);
             list2.Add(new Vector3(1561.137f, -2133.279f, 77.4785f));
@@ -1924,7 +1923,7 @@ namespace KillerKlowns
             list.Add(251.9171f);
             list2.Add(new Vector3(1211.444f, -3103.413f, 6.027918f));
             list.Add(251.9171f);
-            // Same X and Y within a few units as the spot added near the end (1194.111,
+            // Same X and Y within a few units as a spot added further down (1194.111,
             // -3249.756), but with a different heading. Both pairs are kept as separate entries.
             list2.Add(new Vector3(1195.812f, -3254.429f, 7.095187f));
             list.Add(251.9171f);
@@ -2513,8 +2512,8 @@ namespace KillerKlowns
             list.Add(140.5407f);
             list2.Add(new Vector3(-1998.289f, -552.5966f, 11.23209f));
             list.Add(234.004f);
-            // From here to line 2495 every spot uses the heading 234.004. The water spots in this
-            // run all share Z = 1.2.
+            // The next 15 spots use the heading 234.004, as the spot just above does. The water
+            // spots in this run all share Z = 1.2.
             list2.Add(new Vector3(1900.911f, 4210.698f, 31.12156f));
             list.Add(234.004f);
             list2.Add(new Vector3(456.3666f, 3941.582f, 29.83598f));
@@ -2666,7 +2665,7 @@ namespace KillerKlowns
             list.Add(273.7319f);
             list2.Add(new Vector3(266.552f, -1222.569f, 38.0509f));
             list.Add(269.8226f);
-            // The spots from here to line 2641 repeat pairs already added from line 2546 onward.
+            // The next 13 spots repeat pairs already added above.
             // Each copy is a separate index, so a spot listed twice counts twice in any pick by
             // index.
             list2.Add(new Vector3(2820.983f, 4262.163f, 49.99089f));
@@ -2717,8 +2716,8 @@ namespace KillerKlowns
             list.Add(133.588f);
             list2.Add(new Vector3(-596.4041f, 5025.744f, 140.5351f));
             list.Add(353.1016f);
-            // The spots from here to line 2753 repeat the run that starts at line 2526, with the
-            // same positions and headings. They add more entries rather than replacing the earlier
+            // The next 45 spots repeat, in order, a run of pairs added above, with the same
+            // positions and headings. They add more entries rather than replacing the earlier
             // ones.
             list2.Add(new Vector3(885.5582f, -2615.697f, 50.64429f));
             list.Add(278.7308f);
@@ -3011,8 +3010,8 @@ namespace KillerKlowns
             list.Add(49.38052f);
             list2.Add(new Vector3(-744.5621f, -1434.631f, 45.5694f));
             list.Add(43.56923f);
-            // A high route starts here: heights climb from about 88 to 412, then fall back to
-            // about 42 by line 2976.
+            // A high route of 16 spots starts here: heights climb from about 88 to 412, then fall
+            // back to about 42.
             list2.Add(new Vector3(-943.0097f, -1372.587f, 88.47835f));
             list.Add(76.8955f);
             list2.Add(new Vector3(-1380.798f, -1231.121f, 120.3375f));
@@ -3052,7 +3051,7 @@ namespace KillerKlowns
             list2.Add(new Vector3(-286.3647f, 6130.907f, 65.98f));
             list.Add(281.1871f);
             // A second high route starts here, with heights mostly between about 65 and 228. It
-            // ends at line 3033.
+            // runs to the last pair.
             list2.Add(new Vector3(-235.833f, 6276.704f, 110.6021f));
             list.Add(353.3344f);
             list2.Add(new Vector3(23.64182f, 6835.598f, 86.64565f));
