@@ -32,7 +32,7 @@ namespace KillerKlowns.Tests
             ClownMod mod = Host.Start();
             Host.Run(mod, 500);
 
-            Vehicle car = World.GetAllVehicles().Single(v => v.Model == unchecked((VehicleHash)(-831834716)) && v != Game.Player.Character.CurrentVehicle);
+            Vehicle car = World.GetAllVehicles().Single(v => v.Model == (VehicleHash)3463132580 && v != Game.Player.Character.CurrentVehicle);
             Ped[] clowns = new[] { VehicleSeat.Driver, VehicleSeat.RightFront, VehicleSeat.LeftRear, VehicleSeat.RightRear }.Select(car.GetPedOnSeat).ToArray();
             Assert.All(clowns, p => Assert.Equal((Model)PedHash.Clown01SMY, p.Model));
             Assert.All(clowns, p => Assert.Contains(WeaponHash.Firework, p.Weapons));
